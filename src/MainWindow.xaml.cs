@@ -63,7 +63,7 @@ namespace GoodNightMonitor
                         var progressPercent = (float)(mst.TotalSeconds / 10 * 100.0);
                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            prog1.Width = progressPercent;
+                            progressBar.Width = progressPercent;
                         }));
 
                     } while (dispSec != 0);

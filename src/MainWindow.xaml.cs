@@ -32,7 +32,7 @@ namespace GoodNightMonitor
                     // Counting from a fixed start time keeps the countdown accurate even if the
                     // sleeps run long.
                     var dt = DateTime.UtcNow;
-                    int dispSec1 = -1;
+                    int lastDispSec = -1;
                     int dispSec;
                     do
                     {
@@ -49,13 +49,13 @@ namespace GoodNightMonitor
 
                         // The text is only updated when the second changes, which avoids queuing a
                         // UI update every 40 ms.
-                        if (dispSec1 != sec)
+                        if (lastDispSec != sec)
                         {
                             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                             {
                                 text.Text = sec.ToString();
                             }));
-                            dispSec1 = sec;
+                            lastDispSec = sec;
                         }
 
                         // The bar is 100 wide, so the percentage is used directly as the width; at

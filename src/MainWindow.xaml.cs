@@ -38,11 +38,10 @@ namespace GoodNightMonitor
                     {
                         Thread.Sleep(40);
 
-                        var nt = DateTime.UtcNow;
-                        var mst = (nt - dt);
+                        var elapsed = DateTime.UtcNow - dt;
                         // Elapsed seconds are truncated, so at 3.7 seconds this shows 7; the loop
                         // ends once ten full seconds have passed.
-                        int sec = 10 - (int)mst.TotalSeconds;
+                        int sec = 10 - (int)elapsed.TotalSeconds;
                         if (sec < 0)
                             sec = 0;
                         dispSec = sec;
@@ -60,7 +59,7 @@ namespace GoodNightMonitor
 
                         // The bar is 100 wide, so the percentage is used directly as the width; at
                         // 5 seconds the width is 50.
-                        var progressPercent = (float)(mst.TotalSeconds / 10 * 100.0);
+                        var progressPercent = (float)(elapsed.TotalSeconds / 10 * 100.0);
                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             progressBar.Width = progressPercent;

@@ -59,7 +59,7 @@ namespace GoodNightMonitor
 
                         // The bar is 100 wide, so the percentage is used directly as the width; at
                         // 5 seconds the width is 50.
-                        var progressPercent = (float)(elapsed.TotalSeconds / 10 * 100.0);
+                        var progressPercent = elapsed.TotalSeconds / 10 * 100.0;
                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             progressBar.Width = progressPercent;

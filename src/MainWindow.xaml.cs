@@ -85,11 +85,8 @@ namespace GoodNightMonitor
 
         private void Thumb_DragDelta(object sender, DragDeltaEventArgs e)
         {
-            double dx = e.HorizontalChange;
-            double dy = e.VerticalChange;
-
-            this.Top += dy;
-            this.Left += dx;
+            this.Top += e.VerticalChange;
+            this.Left += e.HorizontalChange;
         }
     }
 }
